@@ -33,17 +33,18 @@ namespace CabDeployer.Tests
         }
 
         [Theory]
-        [InlineData("3.5.7283.0", 0, " is found on the target device.")]
-        [InlineData("2.0.7045.0", 255, " is not found on the target device.")]
-        [InlineData(null, 255, " is not found on the target device.")]
-        public void IsCFVersionFound(string build, int exitCode, string message)
+        [InlineData(CF35, "3.5.7283.0", 0, " is found on the target device.")]
+        [InlineData(CF35, "2.0.7045.0", 255, " is not found on the target device.")]
+        [InlineData(CF35, null, 255, " is not found on the target device.")]
+        [InlineData(".NET Compact Framework 1.0", "1.0.4292.0", 255, " is not found on the target device.")]
+        public void IsCFVersionFound(string cfVersion, string build, int exitCode, string message)
         {
             using var device = new Device();
             if (build != null)
             {
                 device.AddFile(Device.CFKey + build);
             }
-            Assert.Equal((exitCode, CF35 + message + "\n"), device.Run("isCFVersionFound", CF35));
+            Assert.Equal((exitCode, cfVersion + message + "\n"), device.Run("isCFVersionFound", cfVersion));
         }
 
         [Theory]

@@ -99,7 +99,7 @@ namespace Sybase.Mobile.CadDeployer
 
             for (int i = 0; i < names.Length; i++)
             {
-                if (names[i].StartsWith(cfPrefix))
+                if (cfPrefix != null && names[i].StartsWith(cfPrefix))
                 {
                     found = true;
                     break;
