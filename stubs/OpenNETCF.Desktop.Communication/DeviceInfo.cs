@@ -8,17 +8,12 @@ namespace OpenNETCF.Desktop.Communication
 
     public struct SYSTEM_INFO
     {
-        public ProcessorArchitecture wProcessorArchitecture;
         public ProcessorType dwProcessorType;
     }
 
     public struct STORE_INFORMATION
     {
         public int dwFreeSize;
-    }
-
-    public enum ProcessorArchitecture
-    {
     }
 
     public enum ProcessorType

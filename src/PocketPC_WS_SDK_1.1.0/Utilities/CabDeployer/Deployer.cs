@@ -107,9 +107,6 @@ namespace Sybase.Mobile.CadDeployer
             this.m_rapi.GetDeviceVersion(ref pVersionInfo);
             this.m_rapi.GetDeviceSystemInfo(ref pSystemInfo);
 
-            ProcessorType x = pSystemInfo.dwProcessorType;
-            ProcessorArchitecture pa = pSystemInfo.wProcessorArchitecture;
-
             StringBuilder cabFile = new StringBuilder();
 
             cabFile.Append("NETCF");
@@ -146,7 +143,7 @@ namespace Sybase.Mobile.CadDeployer
                 cabFile.Append("wm.");
             }
 
-            switch (x)
+            switch (pSystemInfo.dwProcessorType)
             {
                 case ProcessorType.PROCESSOR_SHx_SH3:
                 case ProcessorType.PROCESSOR_SHx_SH4:
